@@ -1,0 +1,536 @@
+namespace Cellz
+{
+    using System;
+    using System.Collections;
+    using System.Diagnostics;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using Microsoft.FSharp.Collections;
+    using Microsoft.FSharp.Core;
+
+    /// <summary>
+    /// Two-case union: Single holds one float, Range holds two. Subclasses exist only as the nested
+    /// Single and Range, since the base constructor is internal.
+    /// </summary>
+    [Serializable, StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto), CompilationMapping(SourceConstructFlags.SumType), DebuggerDisplay("{__DebugDisplay(),nq}")]
+    public abstract class reference : IEquatable<reference>, IStructuralEquatable, IComparable<reference>, IComparable, IStructuralComparable
+    {
+        [DebuggerNonUserCode]
+        internal reference()
+        {
+        }
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
+        public static reference NewRange(float item1, float item2)
+        {
+            return new Range(item1, item2);
+        }
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never), DebuggerNonUserCode]
+        public bool IsRange
+        {
+            [DebuggerNonUserCode]
+            get
+            {
+                return (this is Range);
+            }
+        }
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
+        public static reference NewSingle(float item)
+        {
+            return new Single(item);
+        }
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never), DebuggerNonUserCode]
+        public bool IsSingle
+        {
+            [DebuggerNonUserCode]
+            get
+            {
+                return (this is Single);
+            }
+        }
+
+        [DebuggerBrowsable(DebuggerBrowsableState.Never), DebuggerNonUserCode]
+        public int Tag
+        {
+            [DebuggerNonUserCode]
+            get
+            {
+                // Tag numbering must match the UnionCase indices: Single is 0 and Range is 1.
+                // CompareTo relies on these numbers for the order between cases.
+                reference reference = this;
+                if (reference is Range)
+                {
+                    return 1;
+                }
+                return 0;
+            }
+        }
+        [SpecialName, DebuggerNonUserCode]
+        internal object __DebugDisplay()
+        {
+            // Renders the value with F# %A formatting for the debugger display attribute. The
+            // result is used only for display.
+            return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<reference, string>>(new PrintfFormat<FSharpFunc<reference, string>, Unit, string, string>("%+0.8A")).Invoke(this);
+        }
+
+        public int CompareTo(reference obj)
+        {
+            if (this != null)
+            {
+                if (obj != null)
+                {
+                    int num;
+                    int num2;
+                    reference reference = this;
+                    if (reference is Range)
+                    {
+                        num = 1;
+                    }
+                    else
+                    {
+                        num = 0;
+                    }
+                    Object obj2 = obj as Range;
+                    if (obj2 != null)
+                    {
+                        num2 = 1;
+                    }
+                    else
+                    {
+                        num2 = 0;
+                    }
+                    if (num == num2)
+                    {
+                        if (this is Single)
+                        {
+                            Single single = (Single) this;
+                            Single single2 = (Single) obj;
+                            IComparer genericComparer = LanguagePrimitives.GenericComparer;
+                            float item = single.item;
+                            float objB = single2.item;
+                            // Single values are compared through the F# generic comparer rather
+                            // than float.CompareTo, so NaN handling follows F# structural
+                            // comparison.
+                            return genericComparer.Compare(item, objB);
+                        }
+                        Range range = (Range) this;
+                        Range range2 = (Range) obj;
+                        IComparer comparer = LanguagePrimitives.GenericComparer;
+                        float num3 = range.item1;
+                        float num4 = range2.item1;
+                        // A Range is ordered by item1 first, and item2 is compared only when item1
+                        // ties. So Range 1,9 sorts before Range 2,0.
+                        int num5 = comparer.Compare(num3, num4);
+                        if (num5 < 0)
+                        {
+                            return num5;
+                        }
+                        if (num5 > 0)
+                        {
+                            return num5;
+                        }
+                        IComparer comparer2 = LanguagePrimitives.GenericComparer;
+                        float num6 = range.item2;
+                        float num7 = range2.item2;
+                        return comparer2.Compare(num6, num7);
+                    }
+                    // Cases differ, so order falls back to the tag: every Single (tag 0) sorts
+                    // before every Range (tag 1), whatever the floats hold. For example, Single 9
+                    // against Range 1,2 gives 0 - 1 = -1.
+                    return (num - num2);
+                }
+                // A non-null value sorts after null, and two nulls compare equal below. The "this
+                // != null" test can only fail when the method is reached without a virtual call.
+                return 1;
+            }
+            if (obj != null)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+        public int CompareTo(object obj)
+        {
+            // The cast throws InvalidCastException if obj is not a reference. A null obj passes
+            // the cast and sorts first.
+            return this.CompareTo((reference) obj);
+        }
+
+        /// <summary>
+        /// Same ordering as CompareTo(reference), but each float pair goes through the caller's
+        /// comparer, so structural comparison of containing collections can pass its own comparer
+        /// down.
+        /// </summary>
+        public int CompareTo(object obj, IComparer comp)
+        {
+            // This cast throws for a non-reference argument before any null check runs.
+            reference reference = (reference) obj;
+            if (this != null)
+            {
+                if (((reference) obj) != null)
+                {
+                    int num;
+                    int num2;
+                    reference reference2 = this;
+                    if (reference2 is Range)
+                    {
+                        num = 1;
+                    }
+                    else
+                    {
+                        num = 0;
+                    }
+                    reference reference3 = reference;
+                    if (reference3 is Range)
+                    {
+                        num2 = 1;
+                    }
+                    else
+                    {
+                        num2 = 0;
+                    }
+                    if (num == num2)
+                    {
+                        if (this is Single)
+                        {
+                            Single single = (Single) this;
+                            Single single2 = (Single) reference;
+                            IComparer comparer = comp;
+                            float item = single.item;
+                            float objB = single2.item;
+                            return comparer.Compare(item, objB);
+                        }
+                        Range range = (Range) this;
+                        Range range2 = (Range) reference;
+                        IComparer comparer2 = comp;
+                        float num3 = range.item1;
+                        float num4 = range2.item1;
+                        int num5 = comparer2.Compare(num3, num4);
+                        if (num5 < 0)
+                        {
+                            return num5;
+                        }
+                        if (num5 > 0)
+                        {
+                            return num5;
+                        }
+                        IComparer comparer3 = comp;
+                        float num6 = range.item2;
+                        float num7 = range2.item2;
+                        return comparer3.Compare(num6, num7);
+                    }
+                    return (num - num2);
+                }
+                return 1;
+            }
+            if (((reference) obj) != null)
+            {
+                return -1;
+            }
+            return 0;
+        }
+
+        public int GetHashCode(IEqualityComparer comp)
+        {
+            if (this != null)
+            {
+                int num = 0;
+                if (this is Single)
+                {
+                    Single single = (Single) this;
+                    num = 0;
+                    // The hash mixes the case tag with the fields in a boost-style combine: seed
+                    // plus the field hash plus the running value shifted. A Single starts from 0,
+                    // so its result is -1640531527 + hash(item).
+                    return (-1640531527 + (comp.GetHashCode(single.item) + ((num << 6) + (num >> 2))));
+                }
+                Range range = (Range) this;
+                // A Range starts from tag 1 and folds item2 in before item1. Changing that order
+                // changes every Range hash, which must stay consistent with Equals.
+                num = 1;
+                num = (-1640531527 + (comp.GetHashCode(range.item2) + ((num << 6) + (num >> 2))));
+                return (-1640531527 + (comp.GetHashCode(range.item1) + ((num << 6) + (num >> 2))));
+            }
+            return 0;
+        }
+
+        public sealed override int GetHashCode()
+        {
+            // The F# generic equality comparer is used so GetHashCode agrees with Equals(object)
+            // for the same float values.
+            return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+        }
+
+        /// <summary>
+        /// Structural equality through the caller's comparer. A non-reference or null obj gives
+        /// false, and it never throws on a type mismatch.
+        /// </summary>
+        public bool Equals(object obj, IEqualityComparer comp)
+        {
+            if (this != null)
+            {
+                Object obj2 = obj as reference;
+                if (obj2 != null)
+                {
+                    int num;
+                    int num2;
+                    reference obj3 = (reference) obj2;
+                    reference reference2 = this;
+                    if (reference2 is Range)
+                    {
+                        num = 1;
+                    }
+                    else
+                    {
+                        num = 0;
+                    }
+                    Object obj4 = obj3 as Range;
+                    if (obj4 != null)
+                    {
+                        num2 = 1;
+                    }
+                    else
+                    {
+                        num2 = 0;
+                    }
+                    // Values of different cases are never equal, even with the same numbers.
+                    if (num == num2)
+                    {
+                        if (this is Single)
+                        {
+                            Single single = (Single) this;
+                            Single single2 = (Single) obj3;
+                            IEqualityComparer comparer = comp;
+                            float item = single.item;
+                            float num4 = single2.item;
+                            return comparer.Equals(item, num4);
+                        }
+                        Range range = (Range) this;
+                        Range range2 = (Range) obj3;
+                        IEqualityComparer comparer2 = comp;
+                        float num5 = range.item1;
+                        float num6 = range2.item1;
+                        // Range equality short-circuits, so item2 is compared only when item1
+                        // matches.
+                        if (comparer2.Equals(num5, num6))
+                        {
+                            IEqualityComparer comparer3 = comp;
+                            float num7 = range.item2;
+                            float num8 = range2.item2;
+                            return comparer3.Equals(num7, num8);
+                        }
+                        return false;
+                    }
+                    return false;
+                }
+                return false;
+            }
+            // When this is null, the result is true only if obj is null too.
+            return (obj == null);
+        }
+
+        /// <summary>
+        /// Returns a function value: given a reference, it yields the list of addresses it covers,
+        /// worked out from fromAddress.
+        /// </summary>
+        public static FSharpFunc<reference, FSharpList<address>> toList(address fromAddress)
+        {
+            return new UiBindings.ReferenceFunctions.ToAddressList(fromAddress);
+        }
+
+        /// <summary>
+        /// Uses float.Equals, under which NaN equals NaN. Keeping reflexivity this way matters for
+        /// dictionary keys.
+        /// </summary>
+        public bool Equals(reference obj)
+        {
+            if (this != null)
+            {
+                if (obj != null)
+                {
+                    int num;
+                    int num2;
+                    reference reference = this;
+                    if (reference is Range)
+                    {
+                        num = 1;
+                    }
+                    else
+                    {
+                        num = 0;
+                    }
+                    Object obj2 = obj as Range;
+                    if (obj2 != null)
+                    {
+                        num2 = 1;
+                    }
+                    else
+                    {
+                        num2 = 0;
+                    }
+                    if (num == num2)
+                    {
+                        if (this is Single)
+                        {
+                            Single single = (Single) this;
+                            Single single2 = (Single) obj;
+                            return single.item.Equals(single2.item);
+                        }
+                        Range range = (Range) this;
+                        Range range2 = (Range) obj;
+                        // Both ends must match. Range a,b is not equal to Range b,a.
+                        return (range.item1.Equals(range2.item1) && range.item2.Equals(range2.item2));
+                    }
+                    return false;
+                }
+                return false;
+            }
+            return (obj == null);
+        }
+
+        public sealed override bool Equals(object obj)
+        {
+            // Anything that is not a reference, including null, compares unequal here rather than
+            // throwing.
+            Object obj2 = obj as reference;
+            if (obj2 != null)
+            {
+                return this.Equals((reference) obj2);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Cell case: one float. Instances are made only through NewSingle, since the constructor
+        /// is internal.
+        /// </summary>
+        [Serializable, SpecialName, DebuggerTypeProxy(typeof(reference.SingleDebugView)), DebuggerDisplay("{__DebugDisplay(),nq}")]
+        public class Single : reference
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            internal readonly float item;
+
+            [DebuggerNonUserCode]
+            internal Single(float item) : base()
+            {
+                this.item = item;
+            }
+
+            [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 0, 0)]
+            public float Item
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this.item;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Span case: two floats kept in the order given to NewRange. Nothing here requires item1
+        /// to be no greater than item2.
+        /// </summary>
+        [Serializable, SpecialName, DebuggerTypeProxy(typeof(reference.RangeDebugView)), DebuggerDisplay("{__DebugDisplay(),nq}")]
+        public class Range : reference
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            internal readonly float item1;
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            internal readonly float item2;
+
+            [DebuggerNonUserCode]
+            internal Range(float item1, float item2) : base()
+            {
+                this.item1 = item1;
+                this.item2 = item2;
+            }
+
+            [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 0)]
+            public float Item1
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this.item1;
+                }
+            }
+
+            [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 1)]
+            public float Item2
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this.item2;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Debugger proxy so watch windows show Item instead of the hidden backing field.
+        /// </summary>
+        [SpecialName]
+        internal class SingleDebugView
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            internal reference.Single _obj;
+
+            [DebuggerNonUserCode]
+            public SingleDebugView(reference.Single obj)
+            {
+                this._obj = obj;
+            }
+
+            [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 0, 0)]
+            public float Item
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this._obj.item;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Debugger proxy that exposes Item1 and Item2 for a Range.
+        /// </summary>
+        [SpecialName]
+        internal class RangeDebugView
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            internal reference.Range _obj;
+
+            [DebuggerNonUserCode]
+            public RangeDebugView(reference.Range obj)
+            {
+                this._obj = obj;
+            }
+
+            [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 0)]
+            public float Item1
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this._obj.item1;
+                }
+            }
+
+            [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 1)]
+            public float Item2
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    return this._obj.item2;
+                }
+            }
+        }
+    }
+}
