@@ -9,7 +9,7 @@ namespace Cellz
     using Microsoft.FSharp.Core;
 
     /// <summary>
-    /// Two-case union: Single holds one float, Range holds two. Subclasses exist only as the nested
+    /// Two-case union: Single holds one single cell reference, Range holds two. Subclasses exist only as the nested
     /// Single and Range, since the base constructor is internal.
     /// </summary>
     [Serializable, StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto), CompilationMapping(SourceConstructFlags.SumType), DebuggerDisplay("{__DebugDisplay(),nq}")]
@@ -21,7 +21,7 @@ namespace Cellz
         }
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
-        public static reference NewRange(float item1, float item2)
+        public static reference NewRange(Cellz.single item1, Cellz.single item2)
         {
             return new Range(item1, item2);
         }
@@ -37,7 +37,7 @@ namespace Cellz
         }
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
-        public static reference NewSingle(float item)
+        public static reference NewSingle(Cellz.single item)
         {
             return new Single(item);
         }
@@ -109,20 +109,19 @@ namespace Cellz
                             Single single = (Single) this;
                             Single single2 = (Single) obj;
                             IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                            float item = single.item;
-                            float objB = single2.item;
-                            // Single values are compared through the F# generic comparer rather
-                            // than float.CompareTo, so NaN handling follows F# structural
-                            // comparison.
+                            Cellz.single item = single.item;
+                            Cellz.single objB = single2.item;
+                            // Single values are compared through the F# generic comparer, which
+                            // calls single's structural comparison.
                             return genericComparer.Compare(item, objB);
                         }
                         Range range = (Range) this;
                         Range range2 = (Range) obj;
                         IComparer comparer = LanguagePrimitives.GenericComparer;
-                        float num3 = range.item1;
-                        float num4 = range2.item1;
+                        Cellz.single num3 = range.item1;
+                        Cellz.single num4 = range2.item1;
                         // A Range is ordered by item1 first, and item2 is compared only when item1
-                        // ties. So Range 1,9 sorts before Range 2,0.
+                        // ties. So Range A1:Z9 sorts before Range B1:A1.
                         int num5 = comparer.Compare(num3, num4);
                         if (num5 < 0)
                         {
@@ -133,13 +132,13 @@ namespace Cellz
                             return num5;
                         }
                         IComparer comparer2 = LanguagePrimitives.GenericComparer;
-                        float num6 = range.item2;
-                        float num7 = range2.item2;
+                        Cellz.single num6 = range.item2;
+                        Cellz.single num7 = range2.item2;
                         return comparer2.Compare(num6, num7);
                     }
                     // Cases differ, so order falls back to the tag: every Single (tag 0) sorts
-                    // before every Range (tag 1), whatever the floats hold. For example, Single 9
-                    // against Range 1,2 gives 0 - 1 = -1.
+                    // before every Range (tag 1), whatever the cells they hold. For example, Single
+                    // Z9 against Range A1,B2 gives 0 - 1 = -1.
                     return (num - num2);
                 }
                 // A non-null value sorts after null, and two nulls compare equal below. The "this
@@ -161,7 +160,7 @@ namespace Cellz
         }
 
         /// <summary>
-        /// Same ordering as CompareTo(reference), but each float pair goes through the caller's
+        /// Same ordering as CompareTo(reference), but each pair of cell references goes through the caller's
         /// comparer, so structural comparison of containing collections can pass its own comparer
         /// down.
         /// </summary>
@@ -200,15 +199,15 @@ namespace Cellz
                             Single single = (Single) this;
                             Single single2 = (Single) reference;
                             IComparer comparer = comp;
-                            float item = single.item;
-                            float objB = single2.item;
+                            Cellz.single item = single.item;
+                            Cellz.single objB = single2.item;
                             return comparer.Compare(item, objB);
                         }
                         Range range = (Range) this;
                         Range range2 = (Range) reference;
                         IComparer comparer2 = comp;
-                        float num3 = range.item1;
-                        float num4 = range2.item1;
+                        Cellz.single num3 = range.item1;
+                        Cellz.single num4 = range2.item1;
                         int num5 = comparer2.Compare(num3, num4);
                         if (num5 < 0)
                         {
@@ -219,8 +218,8 @@ namespace Cellz
                             return num5;
                         }
                         IComparer comparer3 = comp;
-                        float num6 = range.item2;
-                        float num7 = range2.item2;
+                        Cellz.single num6 = range.item2;
+                        Cellz.single num7 = range2.item2;
                         return comparer3.Compare(num6, num7);
                     }
                     return (num - num2);
@@ -261,7 +260,7 @@ namespace Cellz
         public sealed override int GetHashCode()
         {
             // The F# generic equality comparer is used so GetHashCode agrees with Equals(object)
-            // for the same float values.
+            // for the same cell references.
             return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
         }
 
@@ -305,22 +304,22 @@ namespace Cellz
                             Single single = (Single) this;
                             Single single2 = (Single) obj3;
                             IEqualityComparer comparer = comp;
-                            float item = single.item;
-                            float num4 = single2.item;
+                            Cellz.single item = single.item;
+                            Cellz.single num4 = single2.item;
                             return comparer.Equals(item, num4);
                         }
                         Range range = (Range) this;
                         Range range2 = (Range) obj3;
                         IEqualityComparer comparer2 = comp;
-                        float num5 = range.item1;
-                        float num6 = range2.item1;
+                        Cellz.single num5 = range.item1;
+                        Cellz.single num6 = range2.item1;
                         // Range equality short-circuits, so item2 is compared only when item1
                         // matches.
                         if (comparer2.Equals(num5, num6))
                         {
                             IEqualityComparer comparer3 = comp;
-                            float num7 = range.item2;
-                            float num8 = range2.item2;
+                            Cellz.single num7 = range.item2;
+                            Cellz.single num8 = range2.item2;
                             return comparer3.Equals(num7, num8);
                         }
                         return false;
@@ -343,8 +342,8 @@ namespace Cellz
         }
 
         /// <summary>
-        /// Uses float.Equals, under which NaN equals NaN. Keeping reflexivity this way matters for
-        /// dictionary keys.
+        /// Uses single's own Equals, so references to the same cells are equal, as dictionary keys
+        /// need.
         /// </summary>
         public bool Equals(reference obj)
         {
@@ -405,23 +404,23 @@ namespace Cellz
         }
 
         /// <summary>
-        /// Cell case: one float. Instances are made only through NewSingle, since the constructor
+        /// Cell case: one single cell reference. Instances are made only through NewSingle, since the constructor
         /// is internal.
         /// </summary>
         [Serializable, SpecialName, DebuggerTypeProxy(typeof(reference.SingleDebugView)), DebuggerDisplay("{__DebugDisplay(),nq}")]
         public class Single : reference
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal readonly float item;
+            internal readonly Cellz.single item;
 
             [DebuggerNonUserCode]
-            internal Single(float item) : base()
+            internal Single(Cellz.single item) : base()
             {
                 this.item = item;
             }
 
             [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 0, 0)]
-            public float Item
+            public Cellz.single Item
             {
                 [DebuggerNonUserCode]
                 get
@@ -432,26 +431,26 @@ namespace Cellz
         }
 
         /// <summary>
-        /// Span case: two floats kept in the order given to NewRange. Nothing here requires item1
+        /// Span case: two corner cells kept in the order given to NewRange. Nothing here requires item1
         /// to be no greater than item2.
         /// </summary>
         [Serializable, SpecialName, DebuggerTypeProxy(typeof(reference.RangeDebugView)), DebuggerDisplay("{__DebugDisplay(),nq}")]
         public class Range : reference
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal readonly float item1;
+            internal readonly Cellz.single item1;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            internal readonly float item2;
+            internal readonly Cellz.single item2;
 
             [DebuggerNonUserCode]
-            internal Range(float item1, float item2) : base()
+            internal Range(Cellz.single item1, Cellz.single item2) : base()
             {
                 this.item1 = item1;
                 this.item2 = item2;
             }
 
             [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 0)]
-            public float Item1
+            public Cellz.single Item1
             {
                 [DebuggerNonUserCode]
                 get
@@ -461,7 +460,7 @@ namespace Cellz
             }
 
             [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 1)]
-            public float Item2
+            public Cellz.single Item2
             {
                 [DebuggerNonUserCode]
                 get
@@ -487,7 +486,7 @@ namespace Cellz
             }
 
             [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 0, 0)]
-            public float Item
+            public Cellz.single Item
             {
                 [DebuggerNonUserCode]
                 get
@@ -513,7 +512,7 @@ namespace Cellz
             }
 
             [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 0)]
-            public float Item1
+            public Cellz.single Item1
             {
                 [DebuggerNonUserCode]
                 get
@@ -523,7 +522,7 @@ namespace Cellz
             }
 
             [DebuggerNonUserCode, CompilationMapping(SourceConstructFlags.Field, 1, 1)]
-            public float Item2
+            public Cellz.single Item2
             {
                 [DebuggerNonUserCode]
                 get
