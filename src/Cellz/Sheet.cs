@@ -83,7 +83,7 @@ namespace Cellz
             try
             {
                 double number;
-                if (cell.text.StartsWith("="))
+                if (cell.text.StartsWith('='))
                     cell.number = Formula.evaluate(cell.text.Substring(1), cell.address, this);
                 else if (cell.text == "")
                     cell.number = 0;
