@@ -46,15 +46,16 @@ namespace Host
                 return;
             }
             string[] keys = line.Split('+');
+            Key key;
+            bool known = Enum.TryParse(keys.Last(), out key);
             ModifierKeys modifiers = ModifierKeys.None;
             foreach (string name in keys.Take(keys.Length - 1))
             {
                 ModifierKeys modifier;
-                if (!Enum.TryParse(name == "Ctrl" ? "Control" : name, out modifier)) keys = new string[0];
+                known &= Enum.TryParse(name == "Ctrl" ? "Control" : name, out modifier);
                 modifiers |= modifier;
             }
-            Key key;
-            if (keys.Length == 0 || !Enum.TryParse(keys.Last(), out key))
+            if (!known)
             {
                 Console.Error.WriteLine("Not a cell, OK or a key: " + line);
                 return;
