@@ -82,7 +82,13 @@ namespace Cellz
                 while (true)
                 {
                     if (this.accept('*')) value *= this.factor();
-                    else if (this.accept('/')) value /= this.factor();
+                    else if (this.accept('/'))
+                    {
+                        // A zero divisor shows #ERR, not Infinity or NaN.
+                        double divisor = this.factor();
+                        if (divisor == 0) throw new DivideByZeroException("=" + this.text + ": a division by zero.");
+                        value /= divisor;
+                    }
                     else return value;
                 }
             }

@@ -111,7 +111,7 @@ namespace Cellz
             return cell.number.Value;
         }
 
-        /// <summary>Writes the cells' text as a workbook: Worksheet Sheet1 holds one Row a grid row
+        /// <summary>Writes the cells' text as a workbook: Worksheet Sheet1's Table holds one Row a grid row
         /// and one Cell a column, each with its text as String Data. Trailing empty rows and cells
         /// are left out.</summary>
         public void save(Stream stream)
@@ -135,7 +135,9 @@ namespace Cellz
             }
             using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { Indent = true }))
             {
-                ExcelXmlWriter.workbook.Invoke(ExcelXmlWriter.worksheet.Invoke(new ExcelXmlWriter.SequenceWriter(rows))).Invoke(writer);
+                // Excel reads a sheet's rows only from its Table.
+                FSharpFunc<XmlWriter, Unit> table = ExcelXmlWriter.writeElement("Table").Invoke(FSharpList<Tuple<string, string, string, string>>.Empty).Invoke(new ExcelXmlWriter.SequenceWriter(rows));
+                ExcelXmlWriter.workbook.Invoke(ExcelXmlWriter.worksheet.Invoke(table)).Invoke(writer);
             }
         }
 
@@ -150,15 +152,27 @@ namespace Cellz
             {
                 throw new FormatException("The file is not an XML workbook: its root element is " + root.Name.LocalName + ".");
             }
-            string[][] texts = root.Elements(ss + "Worksheet").Take(1).Descendants(ss + "Row")
-                .Select(row => row.Elements(ss + "Cell").Select(cell => (string)cell.Element(ss + "Data") ?? "").ToArray())
-                .ToArray();
+            // A row or cell with ss:Index, as Excel writes after a gap, stands at that one-based
+            // place; the next one follows it. What falls off the grid is dropped.
+            string[][] texts = this.Rows.Select(row => new string[row.Cells.Length]).ToArray();
+            int nextRow = 0;
+            foreach (XElement row in root.Elements(ss + "Worksheet").Take(1).Descendants(ss + "Row"))
+            {
+                int rowAt = (int?)row.Attribute(ss + "Index") - 1 ?? nextRow, nextCol = 0;
+                nextRow = rowAt + 1;
+                foreach (XElement cell in row.Elements(ss + "Cell"))
+                {
+                    int colAt = (int?)cell.Attribute(ss + "Index") - 1 ?? nextCol;
+                    nextCol = colAt + 1;
+                    if (rowAt < texts.Length && colAt < texts[rowAt].Length) texts[rowAt][colAt] = (string)cell.Element(ss + "Data") ?? "";
+                }
+            }
             for (int row = 0; row < this.Rows.Length; row++)
             {
                 Cell[] cells = this.Rows[row].Cells;
                 for (int col = 0; col < cells.Length; col++)
                 {
-                    cells[col].setText(row < texts.Length && col < texts[row].Length ? texts[row][col] : "");
+                    cells[col].setText(texts[row][col] ?? "");
                 }
             }
             this.recalculate();

@@ -41,12 +41,12 @@ namespace Spreadsheet.Tests
         }
 
         [Fact]
-        public void SelfReferenceCyclesAndArithmeticOnTextShowErr()
+        public void SelfReferenceCyclesArithmeticOnTextAndDivisionByZeroShowErr()
         {
-            PluginHost host = ViewTests.Run(new PluginHost(), "A1 =A1", "B1 =B2", "B2 =B1+1", "C1 text", "C2 =C1*2", "D1 =SUM(C1:C2)");
-            Assert.Equal(new[] { "A1: #ERR", "B1: #ERR", "C1: text", "D1: #ERR", "B2: #ERR", "C2: #ERR" }, host.Screen().Where(line => !line.StartsWith("[")));
-            // B1 was fine when it was typed, so four faults were reported.
-            Assert.Equal(4, ChildWindow.OpenWindows.Count);
+            PluginHost host = ViewTests.Run(new PluginHost(), "A1 =A1", "B1 =B2", "B2 =B1+1", "C1 text", "C2 =C1*2", "D1 =SUM(C1:C2)", "E1 =1/(2-2)", "E2 =0/0");
+            Assert.Equal(new[] { "A1: #ERR", "B1: #ERR", "C1: text", "D1: #ERR", "E1: #ERR", "B2: #ERR", "C2: #ERR", "E2: #ERR" }, host.Screen().Where(line => !line.StartsWith("[")));
+            // B1 was fine when it was typed, so six faults were reported.
+            Assert.Equal(6, ChildWindow.OpenWindows.Count);
         }
     }
 }

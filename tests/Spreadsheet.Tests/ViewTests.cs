@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Controls;
+using System.Xml.Linq;
 using Cellz;
 using Host;
 using Xunit;
@@ -47,6 +48,19 @@ namespace Spreadsheet.Tests
             Assert.Equal(new[] { "A1: 12", "B2: hello world", "C3: 24" }, loaded.Screen());
             Assert.Equal(saved.Screen(), loaded.Screen());
             Assert.Equal("=A1*2", ((Row)loaded.Rows[2].DataContext).Cells[2].Text);
+            XNamespace ss = ExcelXmlWriter.ns;
+            Assert.Equal(3, XElement.Load(path).Element(ss + "Worksheet").Element(ss + "Table").Elements(ss + "Row").Count());
+        }
+
+        [Fact]
+        public void CtrlOPutsTheCellsAfterAnExcelGapAtTheirIndex()
+        {
+            string path = Path.Combine(this.folder, "excel.xml");
+            File.WriteAllText(path, "<Workbook xmlns='urn:schemas-microsoft-com:office:spreadsheet' xmlns:ss='urn:schemas-microsoft-com:office:spreadsheet'><Worksheet ss:Name='Sheet1'><Table>"
+                + "<Row><Cell><Data ss:Type='Number'>1</Data></Cell><Cell ss:Index='3'><Data ss:Type='String'>C1</Data></Cell><Cell><Data ss:Type='String'>D1</Data></Cell></Row>"
+                + "<Row ss:Index='3'><Cell ss:Index='2'><Data ss:Type='String'>B3</Data></Cell></Row><Row><Cell><Data ss:Type='String'>A4</Data></Cell></Row></Table></Worksheet></Workbook>");
+            PluginHost host = Run(new PluginHost(), "Ctrl+O", path);
+            Assert.Equal(new[] { "A1: 1", "C1: C1", "D1: D1", "B3: B3", "A4: A4" }, host.Screen());
         }
 
         [Fact]
