@@ -11,30 +11,30 @@ namespace Cellz
     /// takes the writer of an element's content and gives the writer of the whole element.
     /// </summary>
     [CompilationMapping(SourceConstructFlags.Module)]
-    public static class ExcelXmlWriter
+    public static partial class ExcelXmlWriter
     {
         public const string ns = "urn:schemas-microsoft-com:office:spreadsheet";
 
         /// <summary>The Workbook root, declaring the ss prefix, around its content.</summary>
         public static FSharpFunc<FSharpFunc<XmlWriter, Unit>, FSharpFunc<XmlWriter, Unit>> workbook
         {
-            get { return g.h.ExcelXmlWriter.WorkbookWriter; }
+            get { return WorkbookWriter; }
         }
 
         /// <summary>Worksheet ss:Name="Sheet1" around its content.</summary>
         public static FSharpFunc<FSharpFunc<XmlWriter, Unit>, FSharpFunc<XmlWriter, Unit>> worksheet
         {
-            get { return g.h.ExcelXmlWriter.WorksheetElement; }
+            get { return WorksheetElement; }
         }
 
         public static FSharpFunc<FSharpFunc<XmlWriter, Unit>, FSharpFunc<XmlWriter, Unit>> row
         {
-            get { return g.h.ExcelXmlWriter.RowElement; }
+            get { return RowElement; }
         }
 
         public static FSharpFunc<FSharpFunc<XmlWriter, Unit>, FSharpFunc<XmlWriter, Unit>> cell
         {
-            get { return g.h.ExcelXmlWriter.CellElement; }
+            get { return CellElement; }
         }
 
         /// <summary>

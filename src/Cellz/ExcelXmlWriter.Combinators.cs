@@ -4,13 +4,13 @@ using System.Collections.Generic;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 
-namespace g.h
+namespace Cellz
 {
 	/// <summary>
 	/// Holds four writer combinators built once in the static constructor and shared by every
 	/// export; each maps a content writer to a writer that wraps that content in its element.
 	/// </summary>
-	static class ExcelXmlWriter
+	static partial class ExcelXmlWriter
 	{
 		internal static readonly Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>> WorkbookWriter;
 		internal static readonly Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>> WorksheetElement;
@@ -28,34 +28,30 @@ namespace g.h
 		static ExcelXmlWriter() {
 			// Shared base writer for the workbook combinator; the root's content comes from the
 			// function later passed to WorkbookWriter.
-			Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit> emptyWriter = new Cellz.ExcelXmlWriter.EmptyWriter();
+			Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit> emptyWriter = new EmptyWriter();
 			// Declares the "ss" prefix on the workbook root so that the ss:Name attribute written
 			// under Worksheet resolves to the same namespace; the null third field means the
 			// attribute itself has no namespace URI.
-			Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>> workbookAttributes = Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Cons(new global::System.Tuple<string, string, string, string>("xmlns", "ss", null, Cellz.ExcelXmlWriter.ns), Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Empty);
-			Cellz.ExcelXmlWriter.NamespaceDeclarationWriter workbookWriter = new Cellz.ExcelXmlWriter.NamespaceDeclarationWriter(emptyWriter, workbookAttributes);
-			WorkbookWriter = workbookWriter;
-			Microsoft.FSharp.Core.FSharpFunc<global::System.Collections.Generic.IEnumerable<global::System.Tuple<string, string, string, string>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>>> worksheetElement = Cellz.ExcelXmlWriter.writeElement("Worksheet");
+			Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>> workbookAttributes = Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Cons(new global::System.Tuple<string, string, string, string>("xmlns", "ss", null, ns), Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Empty);
+			WorkbookWriter = new NamespaceDeclarationWriter(emptyWriter, workbookAttributes);
+			Microsoft.FSharp.Core.FSharpFunc<global::System.Collections.Generic.IEnumerable<global::System.Tuple<string, string, string, string>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>>> worksheetElement = writeElement("Worksheet");
 			// The tuple reads prefix, local name, namespace, value, giving ss:Name="Sheet1"; the
 			// namespace must match the one declared on the workbook or the writer will emit a
 			// second declaration.
-			Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>> worksheetAttributes = Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Cons(new global::System.Tuple<string, string, string, string>("ss", "Name", Cellz.ExcelXmlWriter.ns, "Sheet1"), Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Empty);
+			Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>> worksheetAttributes = Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Cons(new global::System.Tuple<string, string, string, string>("ss", "Name", ns, "Sheet1"), Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Empty);
 			// Applying the attribute list here fixes the element and its attributes, so every use
 			// of WorksheetElement produces an identically named sheet.
 			Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>> worksheetContent = worksheetElement.Invoke(worksheetAttributes);
-			Cellz.ExcelXmlWriter.WorksheetWriter worksheetWriter = new Cellz.ExcelXmlWriter.WorksheetWriter(worksheetContent);
-			WorksheetElement = worksheetWriter;
-			Microsoft.FSharp.Core.FSharpFunc<global::System.Collections.Generic.IEnumerable<global::System.Tuple<string, string, string, string>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>>> rowElement = Cellz.ExcelXmlWriter.writeElement("Row");
+			WorksheetElement = new WorksheetWriter(worksheetContent);
+			Microsoft.FSharp.Core.FSharpFunc<global::System.Collections.Generic.IEnumerable<global::System.Tuple<string, string, string, string>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>>> rowElement = writeElement("Row");
 			// Row and Cell take an empty attribute list, so their elements carry no attributes.
 			Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>> rowAttributes = Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Empty;
 			Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>> rowContent = rowElement.Invoke(rowAttributes);
-			Cellz.ExcelXmlWriter.RowWriter rowWriter = new Cellz.ExcelXmlWriter.RowWriter(rowContent);
-			RowElement = rowWriter;
-			Microsoft.FSharp.Core.FSharpFunc<global::System.Collections.Generic.IEnumerable<global::System.Tuple<string, string, string, string>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>>> cellElement = Cellz.ExcelXmlWriter.writeElement("Cell");
+			RowElement = new RowWriter(rowContent);
+			Microsoft.FSharp.Core.FSharpFunc<global::System.Collections.Generic.IEnumerable<global::System.Tuple<string, string, string, string>>, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>>> cellElement = writeElement("Cell");
 			Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>> cellAttributes = Microsoft.FSharp.Collections.FSharpList<global::System.Tuple<string, string, string, string>>.Empty;
 			Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<global::System.Xml.XmlWriter, Microsoft.FSharp.Core.Unit>> cellContent = cellElement.Invoke(cellAttributes);
-			Cellz.ExcelXmlWriter.CellWriter cellWriter = new Cellz.ExcelXmlWriter.CellWriter(cellContent);
-			CellElement = cellWriter;
+			CellElement = new CellWriter(cellContent);
 		}
 	}
 }
