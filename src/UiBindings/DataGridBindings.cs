@@ -94,7 +94,7 @@ namespace UiBindings
           // This is an exact comparison, so Ctrl+Shift+S or Ctrl+Alt+S does not trigger a save.
           if (Keyboard.Modifiers == ModifierKeys.Control) {
             e.Handled = true;
-            this.save.Invoke((Microsoft.FSharp.Core.Unit)null);
+            this.save.Invoke(null);
           }
         }
         
@@ -105,7 +105,7 @@ namespace UiBindings
             e.Handled = true;
             // The load result is returned directly. It is a unit value, the same as the null
             // returned below.
-            return this.load.Invoke((Microsoft.FSharp.Core.Unit)null);
+            return this.load.Invoke(null);
           }
         }
         
@@ -263,7 +263,7 @@ namespace UiBindings
         // The format has two %s holes, so the curried result takes the namespace and then the
         // body, and returns the finished string.
         FSharpFunc<string, FSharpFunc<string, string>> format
-          = Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<string, FSharpFunc<string, string>>>((PrintfFormat< FSharpFunc<string, FSharpFunc<string, string>>, Microsoft.FSharp.Core.Unit, string, string>)(new PrintfFormat< FSharpFunc<string, FSharpFunc<string, string>>, Microsoft.FSharp.Core.Unit, string, string, System.Tuple<string, string>>("<DataTemplate xmlns='%s'>%s</DataTemplate>")));
+          = Microsoft.FSharp.Core.ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<string, FSharpFunc<string, string>>>(new PrintfFormat< FSharpFunc<string, FSharpFunc<string, string>>, Microsoft.FSharp.Core.Unit, string, string, System.Tuple<string, string>>("<DataTemplate xmlns='%s'>%s</DataTemplate>"));
         // Supplies the namespace first and the markup second, matching the two %s in the format.
         // For s = "<TextBlock/>" the loaded text is "<DataTemplate
         // xmlns='…presentation'><TextBlock/></DataTemplate>". Because s is spliced in unescaped,
