@@ -5,7 +5,6 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core.CompilerServices;
 using Microsoft.FSharp.Collections;
-using Cellz;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -19,7 +18,7 @@ namespace Cellz
         /// handled by an async wait started here. The caption goes to Title, which takes any
         /// object, so any value can be passed.
         /// </summary>
-        public static void show<_a>(string message, _a caption)
+        public static void show<TCaption>(string message, TCaption caption)
         {
             ChildWindow window = new ChildWindow
                                      {
@@ -34,11 +33,11 @@ namespace Cellz
             // therefore made by StartImmediate below.
             FSharpAsyncBuilder async = ExtraTopLevelOperators.DefaultAsyncBuilder;
 
-            Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> FSharpAsync_Untyped = async.Delay<Microsoft.FSharp.Core.Unit>(new MessageWindow.ClickAwaiter(window, button, async));
+            Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> clickWait = async.Delay<Microsoft.FSharp.Core.Unit>(new MessageWindow.ClickAwaiter(window, button, async));
             // StartImmediate runs on the calling thread up to the first wait. The Click handler is
             // attached before the window is shown, so no click can be missed. The null option
             // means no cancellation token is supplied.
-            Microsoft.FSharp.Control.FSharpAsync.StartImmediate(FSharpAsync_Untyped, (Microsoft.FSharp.Core.FSharpOption<System.Threading.CancellationToken>)null);
+            Microsoft.FSharp.Control.FSharpAsync.StartImmediate(clickWait, null);
 
             FSharpFunc<Panel, FSharpFunc<UIElement, Panel>> childAdder = new ChildAdder();
             PanelBuilder panelBuilder = new PanelBuilder(childAdder);
@@ -90,11 +89,11 @@ namespace Cellz
             }
 
             /// <summary>
-            /// The cast lets the shared UIElement adder take a TextBlock.
+            /// The shared UIElement adder takes the TextBlock.
             /// </summary>
-            public override Panel Invoke(TextBlock arg10)
+            public override Panel Invoke(TextBlock textBlock)
             {
-                return this.childAppender.Invoke((UIElement)arg10);
+                return this.childAppender.Invoke(textBlock);
             }
         }
 
@@ -126,9 +125,9 @@ namespace Cellz
                 this.panelAppender = panelAppender;
             }
 
-            public override FSharpFunc<TextBlock, Panel> Invoke(StackPanel arg00)
+            public override FSharpFunc<TextBlock, Panel> Invoke(StackPanel stackPanel)
             {
-                FSharpFunc<UIElement, Panel> childAppender = this.panelAppender.Invoke((Panel)arg00);
+                FSharpFunc<UIElement, Panel> childAppender = this.panelAppender.Invoke(stackPanel);
                 return new TextBlockAppender(childAppender);
             }
         }
@@ -140,11 +139,11 @@ namespace Cellz
             public FSharpAsyncBuilder builder;
 
             internal ClickAwaiter(ChildWindow window, Button button, 
-                FSharpAsyncBuilder a)
+                FSharpAsyncBuilder builder)
             {
                 this.window = window;
                 this.button = button;
-                this.builder = a;
+                this.builder = builder;
             }
 
             /// <summary>
@@ -153,10 +152,7 @@ namespace Cellz
             /// </summary>
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
-                FSharpAsyncBuilder asyncBuilder = this.builder;
-                Button target = this.button;
-
-                return asyncBuilder.Bind<System.Windows.RoutedEventArgs, Unit>(FSharpAsync.AwaitEvent<System.Windows.RoutedEventHandler, System.Windows.RoutedEventArgs>(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new ClickAdder(target), new ClickRemover(target), new HandlerFactory()), (FSharpOption<FSharpFunc<Unit, Unit>>)null), new MessageWindow.DialogConfirmHandler(this.window, this.builder));
+                return this.builder.Bind<System.Windows.RoutedEventArgs, Unit>(FSharpAsync.AwaitEvent<System.Windows.RoutedEventHandler, System.Windows.RoutedEventArgs>(RuntimeHelpers.CreateEvent<RoutedEventHandler, RoutedEventArgs>(new ClickAdder(this.button), new ClickRemover(this.button), new HandlerFactory()), null), new MessageWindow.DialogConfirmHandler(this.window, this.builder));
             }
         }
 
@@ -165,10 +161,10 @@ namespace Cellz
             public ChildWindow window;
             public FSharpAsyncBuilder builder;
 
-            internal DialogConfirmHandler(ChildWindow window, FSharpAsyncBuilder a)
+            internal DialogConfirmHandler(ChildWindow window, FSharpAsyncBuilder builder)
             {
                 this.window = window;
-                this.builder = a;
+                this.builder = builder;
             }
 
             /// <summary>
@@ -210,9 +206,9 @@ namespace Cellz
                 this.panelAppender = panelAppender;
             }
 
-            public override FSharpFunc<Button, Panel> Invoke(Panel arg00)
+            public override FSharpFunc<Button, Panel> Invoke(Panel panel)
             {
-                FSharpFunc<UIElement, Panel> childAppender = this.panelAppender.Invoke(arg00);
+                FSharpFunc<UIElement, Panel> childAppender = this.panelAppender.Invoke(panel);
                 return new ButtonAppender(childAppender);
             }
         }
@@ -229,11 +225,11 @@ namespace Cellz
             }
 
             /// <summary>
-            /// The cast lets the shared UIElement adder take a Button.
+            /// The shared UIElement adder takes the Button.
             /// </summary>
-            public override Panel Invoke(Button arg10)
+            public override Panel Invoke(Button button)
             {
-                return childAppender.Invoke((UIElement)arg10);
+                return childAppender.Invoke(button);
             }
         }
 
