@@ -60,8 +60,7 @@ namespace Cellz
             {
                 // Tag numbering must match the UnionCase indices: Single is 0 and Range is 1.
                 // CompareTo relies on these numbers for the order between cases.
-                reference reference = this;
-                if (reference is Range)
+                if (this is Range)
                 {
                     return 1;
                 }
@@ -82,64 +81,53 @@ namespace Cellz
             {
                 if (obj != null)
                 {
-                    int num;
-                    int num2;
-                    reference reference = this;
-                    if (reference is Range)
+                    int thisTag;
+                    int otherTag;
+                    if (this is Range)
                     {
-                        num = 1;
+                        thisTag = 1;
                     }
                     else
                     {
-                        num = 0;
+                        thisTag = 0;
                     }
-                    Object obj2 = obj as Range;
-                    if (obj2 != null)
+                    if (obj is Range)
                     {
-                        num2 = 1;
+                        otherTag = 1;
                     }
                     else
                     {
-                        num2 = 0;
+                        otherTag = 0;
                     }
-                    if (num == num2)
+                    if (thisTag == otherTag)
                     {
                         if (this is Single)
                         {
                             Single single = (Single) this;
                             Single single2 = (Single) obj;
-                            IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                            Cellz.single item = single.item;
-                            Cellz.single objB = single2.item;
                             // Single values are compared through the F# generic comparer, which
                             // calls single's structural comparison.
-                            return genericComparer.Compare(item, objB);
+                            return LanguagePrimitives.GenericComparer.Compare(single.item, single2.item);
                         }
                         Range range = (Range) this;
                         Range range2 = (Range) obj;
-                        IComparer comparer = LanguagePrimitives.GenericComparer;
-                        Cellz.single num3 = range.item1;
-                        Cellz.single num4 = range2.item1;
                         // A Range is ordered by item1 first, and item2 is compared only when item1
                         // ties. So Range A1:Z9 sorts before Range B1:A1.
-                        int num5 = comparer.Compare(num3, num4);
-                        if (num5 < 0)
+                        int order = LanguagePrimitives.GenericComparer.Compare(range.item1, range2.item1);
+                        if (order < 0)
                         {
-                            return num5;
+                            return order;
                         }
-                        if (num5 > 0)
+                        if (order > 0)
                         {
-                            return num5;
+                            return order;
                         }
-                        IComparer comparer2 = LanguagePrimitives.GenericComparer;
-                        Cellz.single num6 = range.item2;
-                        Cellz.single num7 = range2.item2;
-                        return comparer2.Compare(num6, num7);
+                        return LanguagePrimitives.GenericComparer.Compare(range.item2, range2.item2);
                     }
                     // Cases differ, so order falls back to the tag: every Single (tag 0) sorts
                     // before every Range (tag 1), whatever the cells they hold. For example, Single
                     // Z9 against Range A1,B2 gives 0 - 1 = -1.
-                    return (num - num2);
+                    return (thisTag - otherTag);
                 }
                 // A non-null value sorts after null, and two nulls compare equal below. The "this
                 // != null" test can only fail when the method is reached without a virtual call.
@@ -167,66 +155,55 @@ namespace Cellz
         public int CompareTo(object obj, IComparer comp)
         {
             // This cast throws for a non-reference argument before any null check runs.
-            reference reference = (reference) obj;
+            reference other = (reference) obj;
             if (this != null)
             {
-                if (((reference) obj) != null)
+                if (other != null)
                 {
-                    int num;
-                    int num2;
-                    reference reference2 = this;
-                    if (reference2 is Range)
+                    int thisTag;
+                    int otherTag;
+                    if (this is Range)
                     {
-                        num = 1;
+                        thisTag = 1;
                     }
                     else
                     {
-                        num = 0;
+                        thisTag = 0;
                     }
-                    reference reference3 = reference;
-                    if (reference3 is Range)
+                    if (other is Range)
                     {
-                        num2 = 1;
+                        otherTag = 1;
                     }
                     else
                     {
-                        num2 = 0;
+                        otherTag = 0;
                     }
-                    if (num == num2)
+                    if (thisTag == otherTag)
                     {
                         if (this is Single)
                         {
                             Single single = (Single) this;
-                            Single single2 = (Single) reference;
-                            IComparer comparer = comp;
-                            Cellz.single item = single.item;
-                            Cellz.single objB = single2.item;
-                            return comparer.Compare(item, objB);
+                            Single single2 = (Single) other;
+                            return comp.Compare(single.item, single2.item);
                         }
                         Range range = (Range) this;
-                        Range range2 = (Range) reference;
-                        IComparer comparer2 = comp;
-                        Cellz.single num3 = range.item1;
-                        Cellz.single num4 = range2.item1;
-                        int num5 = comparer2.Compare(num3, num4);
-                        if (num5 < 0)
+                        Range range2 = (Range) other;
+                        int order = comp.Compare(range.item1, range2.item1);
+                        if (order < 0)
                         {
-                            return num5;
+                            return order;
                         }
-                        if (num5 > 0)
+                        if (order > 0)
                         {
-                            return num5;
+                            return order;
                         }
-                        IComparer comparer3 = comp;
-                        Cellz.single num6 = range.item2;
-                        Cellz.single num7 = range2.item2;
-                        return comparer3.Compare(num6, num7);
+                        return comp.Compare(range.item2, range2.item2);
                     }
-                    return (num - num2);
+                    return (thisTag - otherTag);
                 }
                 return 1;
             }
-            if (((reference) obj) != null)
+            if (other != null)
             {
                 return -1;
             }
@@ -237,22 +214,22 @@ namespace Cellz
         {
             if (this != null)
             {
-                int num = 0;
+                int hash = 0;
                 if (this is Single)
                 {
                     Single single = (Single) this;
-                    num = 0;
+                    hash = 0;
                     // The hash mixes the case tag with the fields in a boost-style combine: seed
                     // plus the field hash plus the running value shifted. A Single starts from 0,
                     // so its result is -1640531527 + hash(item).
-                    return (-1640531527 + (comp.GetHashCode(single.item) + ((num << 6) + (num >> 2))));
+                    return (-1640531527 + (comp.GetHashCode(single.item) + ((hash << 6) + (hash >> 2))));
                 }
                 Range range = (Range) this;
                 // A Range starts from tag 1 and folds item2 in before item1. Changing that order
                 // changes every Range hash, which must stay consistent with Equals.
-                num = 1;
-                num = (-1640531527 + (comp.GetHashCode(range.item2) + ((num << 6) + (num >> 2))));
-                return (-1640531527 + (comp.GetHashCode(range.item1) + ((num << 6) + (num >> 2))));
+                hash = 1;
+                hash = (-1640531527 + (comp.GetHashCode(range.item2) + ((hash << 6) + (hash >> 2))));
+                return (-1640531527 + (comp.GetHashCode(range.item1) + ((hash << 6) + (hash >> 2))));
             }
             return 0;
         }
@@ -272,55 +249,43 @@ namespace Cellz
         {
             if (this != null)
             {
-                Object obj2 = obj as reference;
-                if (obj2 != null)
+                reference other = obj as reference;
+                if (other != null)
                 {
-                    int num;
-                    int num2;
-                    reference obj3 = (reference) obj2;
-                    reference reference2 = this;
-                    if (reference2 is Range)
+                    int thisTag;
+                    int otherTag;
+                    if (this is Range)
                     {
-                        num = 1;
+                        thisTag = 1;
                     }
                     else
                     {
-                        num = 0;
+                        thisTag = 0;
                     }
-                    Object obj4 = obj3 as Range;
-                    if (obj4 != null)
+                    if (other is Range)
                     {
-                        num2 = 1;
+                        otherTag = 1;
                     }
                     else
                     {
-                        num2 = 0;
+                        otherTag = 0;
                     }
                     // Values of different cases are never equal, even with the same numbers.
-                    if (num == num2)
+                    if (thisTag == otherTag)
                     {
                         if (this is Single)
                         {
                             Single single = (Single) this;
-                            Single single2 = (Single) obj3;
-                            IEqualityComparer comparer = comp;
-                            Cellz.single item = single.item;
-                            Cellz.single num4 = single2.item;
-                            return comparer.Equals(item, num4);
+                            Single single2 = (Single) other;
+                            return comp.Equals(single.item, single2.item);
                         }
                         Range range = (Range) this;
-                        Range range2 = (Range) obj3;
-                        IEqualityComparer comparer2 = comp;
-                        Cellz.single num5 = range.item1;
-                        Cellz.single num6 = range2.item1;
+                        Range range2 = (Range) other;
                         // Range equality short-circuits, so item2 is compared only when item1
                         // matches.
-                        if (comparer2.Equals(num5, num6))
+                        if (comp.Equals(range.item1, range2.item1))
                         {
-                            IEqualityComparer comparer3 = comp;
-                            Cellz.single num7 = range.item2;
-                            Cellz.single num8 = range2.item2;
-                            return comparer3.Equals(num7, num8);
+                            return comp.Equals(range.item2, range2.item2);
                         }
                         return false;
                     }
@@ -351,27 +316,25 @@ namespace Cellz
             {
                 if (obj != null)
                 {
-                    int num;
-                    int num2;
-                    reference reference = this;
-                    if (reference is Range)
+                    int thisTag;
+                    int otherTag;
+                    if (this is Range)
                     {
-                        num = 1;
+                        thisTag = 1;
                     }
                     else
                     {
-                        num = 0;
+                        thisTag = 0;
                     }
-                    Object obj2 = obj as Range;
-                    if (obj2 != null)
+                    if (obj is Range)
                     {
-                        num2 = 1;
+                        otherTag = 1;
                     }
                     else
                     {
-                        num2 = 0;
+                        otherTag = 0;
                     }
-                    if (num == num2)
+                    if (thisTag == otherTag)
                     {
                         if (this is Single)
                         {
@@ -395,10 +358,10 @@ namespace Cellz
         {
             // Anything that is not a reference, including null, compares unequal here rather than
             // throwing.
-            Object obj2 = obj as reference;
-            if (obj2 != null)
+            reference other = obj as reference;
+            if (other != null)
             {
-                return this.Equals((reference) obj2);
+                return this.Equals(other);
             }
             return false;
         }
