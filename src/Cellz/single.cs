@@ -47,10 +47,9 @@ namespace Cellz
             [DebuggerNonUserCode]
             get
             {
-                single self = this;
                 // Values must match the CompilationMapping case numbers on NewAbsolute (0) and
                 // NewRelative (1); CompareTo and Equals rely on the tag to pick the cast.
-                return (self is single.Relative) ? (1) : (0);
+                return (this is single.Relative) ? (1) : (0);
             }
         }
         [SpecialName]
